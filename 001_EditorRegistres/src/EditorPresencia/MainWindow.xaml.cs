@@ -2,13 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using EditorRegistres;
+using Microsoft.Win32;
 using Persistencia.Models;
 
 namespace EditorPresencia
@@ -198,9 +201,7 @@ namespace EditorPresencia
         private void CbCheckOne_Changed(object sender, RoutedEventArgs e)
         {
             var checkbox = (CheckBox)sender;
-            // This changes _selEntry, not the row that holds the checkbox, so ticking a box on a
-            // row other than the selected one marks the wrong entry.
-            _selEntry.IsSelected = checkbox.IsChecked == true;
+            ((Entry)checkbox.DataContext).IsSelected = checkbox.IsChecked == true;
         }
         private void BtnSave_Click(object sender, RoutedEventArgs e)
         {
@@ -402,6 +403,23 @@ namespace EditorPresencia
             comments = Comment.GetCollection();
             RedrawComments();
         }
+        private void BtnExportComment_Click(object sender, RoutedEventArgs e)
+        {
+            SaveFileDialog saveFileDialog = new SaveFileDialog { Filter = "CSV (*.csv)|*.csv", FileName = "observacions.csv" };
+            if (saveFileDialog.ShowDialog() != true)
+                return;
+
+            // The grid's items are the comments that pass the user and date filters; the text is
+            // quoted so that its line breaks and separators survive.
+            var lines = new List<string> { "Usuari;Data;Hores;Observació" };
+            foreach (Comment comment in dgComments.Items)
+            {
+                lines.Add(string.Format("{0};{1};{2};\"{3}\"", comment.User.Name, comment.DateString, comment.Hours, comment.Text.Replace("\"", "\"\"")));
+            }
+            File.WriteAllLines(saveFileDialog.FileName, lines, Encoding.UTF8);
+
+            MessageBox.Show("Observacions exportades correctament", "Exportar observacions", MessageBoxButton.OK, MessageBoxImage.Information);
+        }
         private void TbHoursCommentForm_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             e.Handled = !IsTextAllowed(e.Text);
@@ -409,7 +427,6 @@ namespace EditorPresencia
         private void BtnRefrescar_Click(object sender, RoutedEventArgs e)
         {
             ForceRedraw();
-            System.Diagnostics.Debug.WriteLine(Entry.Find(2636).Shift.Name);
         }
         private void BtnCreateEntry_Click(object sender, RoutedEventArgs e)
         {

@@ -45,7 +45,7 @@ namespace Persistencia.Database
             );
 
             command.Parameters.AddWithValue("@Text", comment.Text);
-            command.Parameters.AddWithValue("@Hours", comment.Hours.ToString());
+            command.Parameters.AddWithValue("@Hours", comment.Hours);
             command.Parameters.AddWithValue("@Date", comment.Date.ToString("yyyy/MM/dd"));
             command.Parameters.AddWithValue("@UserId", comment.UserId);
 
@@ -71,7 +71,7 @@ namespace Persistencia.Database
             );
 
             command.Parameters.AddWithValue("@Text", comment.Text);
-            command.Parameters.AddWithValue("@Hours", comment.Hours.ToString());
+            command.Parameters.AddWithValue("@Hours", comment.Hours);
             command.Parameters.AddWithValue("@Date", comment.Date.ToString("yyyy/MM/dd"));
             command.Parameters.AddWithValue("@UserId", comment.UserId);
             command.Parameters.AddWithValue("@Id", comment.Id);

@@ -86,7 +86,7 @@ namespace Persistencia.Database
 
         public static void GetCredentials()
         {
-            MySqlConnection mysqlConnection = new MySqlConnection("SERVER=203.0.113.10;DATABASE=cloudsai_sistema;UID=cloudsai_root;PASSWORD=YOUR_DB_PASSWORD;");
+            MySqlConnection mysqlConnection = new MySqlConnection("SERVER=" + Properties.Settings.Default.db_host + ";DATABASE=cloudsai_sistema;UID=cloudsai_root;PASSWORD=YOUR_DB_PASSWORD;");
 
             mysqlConnection.Open();
 
@@ -100,7 +100,7 @@ namespace Persistencia.Database
             reader.Read();
 
             Initialize(
-                "203.0.113.10",
+                Properties.Settings.Default.db_host,
                 "cloudsai_root",
                 "YOUR_DB_PASSWORD",
                 "cloudsai_" + reader.GetString(2).ToLower(),

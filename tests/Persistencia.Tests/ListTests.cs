@@ -1,0 +1,32 @@
+using Persistencia.Models;
+using System.Linq;
+using Xunit;
+
+namespace Persistencia.Tests
+{
+    [Collection("Database")]
+    public class ListTests
+    {
+        [Fact]
+        public void WindowsListTheGroupsUsersAndTheCompanysShifts()
+        {
+            TestDatabase.Start();
+
+            Assert.Equal(new[] { "Anna", "Biel" }, User.GetCollection().Select(user => user.Name));
+            Assert.Equal(new long[] { 1, 2 }, Shift.GetCollection().Select(shift => shift.Id));
+        }
+
+        [Fact]
+        public void EntriesOfInactiveUsersAreLeftOut()
+        {
+            TestDatabase.Start();
+
+            var ids = Entry.GetCollection().Select(entry => entry.Id).ToList();
+
+            Assert.Contains(1L, ids);
+            Assert.DoesNotContain(3L, ids);
+            Entry entry = Entry.Find(1);
+            Assert.Equal("Anna / Matí / 07:03 -> 15:01", entry.ToString().Substring(4));
+        }
+    }
+}
