@@ -25,8 +25,7 @@ namespace Persistencia.Tests
 
             Assert.Contains(1L, ids);
             Assert.DoesNotContain(3L, ids);
-            Entry entry = Entry.Find(1);
-            Assert.Equal("Anna / Matí / 07:03 -> 15:01", entry.ToString().Substring(4));
+            Assert.Equal("2 / Anna / Matí / 07:00 -> 11:00", Entry.Find(2).ToString());
         }
     }
 }
