@@ -19,6 +19,8 @@ namespace Persistencia.Tests
         {
             TestDatabase.Start();
 
+            // An entry for a user of another group is refused, and the next one is still saved.
+            Assert.Throws<InvalidOperationException>(() => new Entry(0, 1, 2, null, new DateTime(2026, 12, 1), DateTime.Parse("07:05"), null).Insert());
             Assert.True(new Entry(0, 2, 2, null, new DateTime(2026, 12, 1), DateTime.Parse("07:05"), null).Insert());
             Assert.True(new Entry(0, 2, 1, null, new DateTime(2026, 12, 2), DateTime.Parse("08:00"), DateTime.Parse("16:30")).Insert());
 

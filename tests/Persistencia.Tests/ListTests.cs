@@ -25,6 +25,7 @@ namespace Persistencia.Tests
 
             Assert.Contains(1L, ids);
             Assert.DoesNotContain(3L, ids);
+            Assert.DoesNotContain(3L, Entry.RefreshCollection().Select(entry => entry.Id));
             Assert.Equal("2 / Anna / Matí / 07:00 -> 11:00", Entry.Find(2).ToString());
         }
     }

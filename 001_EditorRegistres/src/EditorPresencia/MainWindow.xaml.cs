@@ -20,7 +20,7 @@ namespace EditorPresencia
     {
         /// <summary>
         /// Rejects any run of characters other than digits, comma, dot and minus; the Hours box
-        /// still accepts "1.2.3" or "--", so float.Parse at save time can throw.
+        /// still accepts "1.2.3" or "--", which the save check refuses.
         /// </summary>
         private static readonly Regex _regex = new Regex("[^0-9,.-]+");
 
@@ -169,9 +169,8 @@ namespace EditorPresencia
         }
         private void DgEntries_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // With no row selected, _selEntry keeps the previous entry, so the else branch runs
-            // only before any row has ever been picked.
-            if (!(dgEntries.SelectedIndex < 0)) _selEntry = (Entry)dgEntries.SelectedItems[0];
+            // With no row selected, as after a Redraw, the form is cleared.
+            _selEntry = dgEntries.SelectedIndex < 0 ? null : (Entry)dgEntries.SelectedItems[0];
             if (_selEntry != null)
             {
                 tpEntryTime.Value = _selEntry.EntryTime;
@@ -205,7 +204,13 @@ namespace EditorPresencia
         }
         private void BtnSave_Click(object sender, RoutedEventArgs e)
         {
-            if (!tpEntryTime.Value.HasValue)
+            if (_selEntry == null)
+            {
+                MessageBox.Show("Selecciona una entrada.", "Modificar entrada", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+
+            if (!tpEntryTime.Value.HasValue || !dpDate.SelectedDate.HasValue)
             {
                 MessageBox.Show("La data d'entrada és obligatoria.", "Modificar entrada", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
@@ -214,8 +219,6 @@ namespace EditorPresencia
             _selEntry.EntryTime = tpEntryTime.Value.Value;
             _selEntry.DepartureTime = tpDepartureTime.Value;
             _selEntry.Shift = (Shift)cbShiftsForm.SelectedItem;
-            // A cleared date picker has no value here and Value throws; only the entry time is
-            // checked above.
             _selEntry.Date = dpDate.SelectedDate.Value;
 
             var updated = _selEntry.Update();
@@ -282,6 +285,12 @@ namespace EditorPresencia
         
         private void BtnDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (_selEntry == null)
+            {
+                MessageBox.Show("Selecciona una entrada.", "Esborrar entrada", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+
             var response = MessageBox.Show("Estas segur/a?", "Esborrar entrada", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             // Comparing the result's name matches MessageBoxResult.Yes.
             if (response.ToString() == "Yes")
@@ -304,7 +313,7 @@ namespace EditorPresencia
         }
         private void DgComments_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (!(dgComments.SelectedIndex < 0)) _selComment = (Comment)dgComments.SelectedItems[0];
+            _selComment = dgComments.SelectedIndex < 0 ? null : (Comment)dgComments.SelectedItems[0];
             if (_selComment != null)
             {
                 cbUsersCommentForm.SelectedItem = _selComment.User;
@@ -354,6 +363,12 @@ namespace EditorPresencia
         }
         private void BtnDeleteComment_Click(object sender, RoutedEventArgs e)
         {
+            if (_selComment == null)
+            {
+                MessageBox.Show("Selecciona una observació.", "Esborrar observació", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+
             var response = MessageBox.Show("Estas segur/a?", "Esborrar observació", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (response.ToString() == "Yes")
             {
@@ -364,9 +379,15 @@ namespace EditorPresencia
         }
         private void BtnUpdateComment_Click(object sender, RoutedEventArgs e)
         {
-            // The cast throws if no user is chosen; Id 0 is the "Tots" placeholder and is rejected
-            // as a comment owner.
-            if (((User)cbUsersCommentForm.SelectedItem).Id == 0 || !dpDateCommentForm.SelectedDate.HasValue || tbHoursCommentForm.Text == "" || tbTextCommentForm.Text == "")
+            if (_selComment == null)
+            {
+                MessageBox.Show("Selecciona una observació.", "Modificar observació", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+
+            // Id 0 is the "Tots" placeholder and is rejected as a comment owner; hours that are not a
+            // number count as empty.
+            if (cbUsersCommentForm.SelectedItem == null || ((User)cbUsersCommentForm.SelectedItem).Id == 0 || !dpDateCommentForm.SelectedDate.HasValue || tbHoursCommentForm.Text == "" || tbTextCommentForm.Text == "" || !float.TryParse(tbHoursCommentForm.Text, out float hours))
             {
                 MessageBox.Show("Tots els camps son obligatoris.", "Modificar observació", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
@@ -376,9 +397,9 @@ namespace EditorPresencia
             // UserId and User are set together so the stored key and the shown name agree.
             _selComment.User = ((User)cbUsersCommentForm.SelectedItem);
             _selComment.Date = dpDateCommentForm.SelectedDate.Value;
-            // float.Parse follows the current culture, so whether "," or "." counts as the decimal
+            // float.TryParse follows the current culture, so whether "," or "." counts as the decimal
             // mark depends on the machine.
-            _selComment.Hours = float.Parse(tbHoursCommentForm.Text);
+            _selComment.Hours = hours;
             _selComment.Text = tbTextCommentForm.Text;
 
             var updated = _selComment.Update();

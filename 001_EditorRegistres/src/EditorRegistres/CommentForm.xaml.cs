@@ -41,16 +41,15 @@ namespace EditorRegistres
 
         private void BtnSave_Click(object sender, RoutedEventArgs e)
         {
-            // Every field is required; a selected user with Id 0 counts as empty.
-            if (cbUser.SelectedItem == null || ((User)cbUser.SelectedItem).Id == 0 || dpDate.SelectedDate == null || tbHours.Text == "" || tbText.Text == "")
+            // Every field is required; a selected user with Id 0, or hours that are not a number,
+            // count as empty.
+            if (cbUser.SelectedItem == null || ((User)cbUser.SelectedItem).Id == 0 || dpDate.SelectedDate == null || tbHours.Text == "" || tbText.Text == "" || !float.TryParse(tbHours.Text, out float hours))
             {
                 MessageBox.Show("Tots els camps son obligatoris.", "Crear observació", MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
 
-            // The hours filter still lets through text such as "1.2.3" or "-", so float.Parse can
-            // throw here.
-            Comment comment = new Comment(0, ((User)cbUser.SelectedItem).Id, dpDate.SelectedDate.Value, float.Parse(tbHours.Text), tbText.Text);
+            Comment comment = new Comment(0, ((User)cbUser.SelectedItem).Id, dpDate.SelectedDate.Value, hours, tbText.Text);
             comment.Insert();
             Close();
         }

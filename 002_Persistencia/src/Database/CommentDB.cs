@@ -15,19 +15,24 @@ namespace Persistencia.Database
 
             Connection.GetTenantConnection().Open();
 
-            DataTable dataTable = new DataTable();
+            try
+            {
+                DataTable dataTable = new DataTable();
 
-            MySqlCommand command = new MySqlCommand(
-                $"SELECT * FROM comments ORDER BY date DESC", 
-                Connection.GetTenantConnection()
-            );
+                MySqlCommand command = new MySqlCommand(
+                    $"SELECT * FROM comments ORDER BY date DESC", 
+                    Connection.GetTenantConnection()
+                );
 
-            MySqlDataAdapter dataAdapter = new MySqlDataAdapter(command);
-            dataAdapter.Fill(dataTable);
+                MySqlDataAdapter dataAdapter = new MySqlDataAdapter(command);
+                dataAdapter.Fill(dataTable);
 
-            Connection.GetTenantConnection().Close();
-
-            return dataTable;
+                return dataTable;
+            }
+            finally
+            {
+                Connection.GetTenantConnection().Close();
+            }
         }
 
         public static bool Insert(Comment comment)
@@ -39,21 +44,26 @@ namespace Persistencia.Database
 
             Connection.GetTenantConnection().Open();
 
-            MySqlCommand command = new MySqlCommand(
-                $"INSERT INTO comments (text, hours, date, user_id) VALUES (@Text, @Hours, @Date, @UserId)",
-                Connection.GetTenantConnection()
-            );
+            try
+            {
+                MySqlCommand command = new MySqlCommand(
+                    $"INSERT INTO comments (text, hours, date, user_id) VALUES (@Text, @Hours, @Date, @UserId)",
+                    Connection.GetTenantConnection()
+                );
 
-            command.Parameters.AddWithValue("@Text", comment.Text);
-            command.Parameters.AddWithValue("@Hours", comment.Hours);
-            command.Parameters.AddWithValue("@Date", comment.Date.ToString("yyyy/MM/dd"));
-            command.Parameters.AddWithValue("@UserId", comment.UserId);
+                command.Parameters.AddWithValue("@Text", comment.Text);
+                command.Parameters.AddWithValue("@Hours", comment.Hours);
+                command.Parameters.AddWithValue("@Date", comment.Date.ToString("yyyy/MM/dd"));
+                command.Parameters.AddWithValue("@UserId", comment.UserId);
 
-            int rows = command.ExecuteNonQuery();
+                int rows = command.ExecuteNonQuery();
 
-            Connection.GetTenantConnection().Close();
-
-            return rows > 0;
+                return rows > 0;
+            }
+            finally
+            {
+                Connection.GetTenantConnection().Close();
+            }
         }
 
         public static bool Update(Comment comment)
@@ -65,22 +75,27 @@ namespace Persistencia.Database
 
             Connection.GetTenantConnection().Open();
 
-            MySqlCommand command = new MySqlCommand(
-                $"UPDATE comments SET text = @Text, hours = @Hours, date = @Date, user_id = @UserId WHERE id = @Id",
-                Connection.GetTenantConnection()
-            );
+            try
+            {
+                MySqlCommand command = new MySqlCommand(
+                    $"UPDATE comments SET text = @Text, hours = @Hours, date = @Date, user_id = @UserId WHERE id = @Id",
+                    Connection.GetTenantConnection()
+                );
 
-            command.Parameters.AddWithValue("@Text", comment.Text);
-            command.Parameters.AddWithValue("@Hours", comment.Hours);
-            command.Parameters.AddWithValue("@Date", comment.Date.ToString("yyyy/MM/dd"));
-            command.Parameters.AddWithValue("@UserId", comment.UserId);
-            command.Parameters.AddWithValue("@Id", comment.Id);
+                command.Parameters.AddWithValue("@Text", comment.Text);
+                command.Parameters.AddWithValue("@Hours", comment.Hours);
+                command.Parameters.AddWithValue("@Date", comment.Date.ToString("yyyy/MM/dd"));
+                command.Parameters.AddWithValue("@UserId", comment.UserId);
+                command.Parameters.AddWithValue("@Id", comment.Id);
 
-            int rows = command.ExecuteNonQuery();
+                int rows = command.ExecuteNonQuery();
 
-            Connection.GetTenantConnection().Close();
-
-            return rows > 0;
+                return rows > 0;
+            }
+            finally
+            {
+                Connection.GetTenantConnection().Close();
+            }
         }
 
         public static bool Delete(Comment comment)
@@ -92,18 +107,23 @@ namespace Persistencia.Database
 
             Connection.GetTenantConnection().Open();
 
-            MySqlCommand command = new MySqlCommand(
-                $"DELETE FROM comments WHERE id = @Id",
-                Connection.GetTenantConnection()
-            );
+            try
+            {
+                MySqlCommand command = new MySqlCommand(
+                    $"DELETE FROM comments WHERE id = @Id",
+                    Connection.GetTenantConnection()
+                );
 
-            command.Parameters.AddWithValue("@Id", comment.Id);
+                command.Parameters.AddWithValue("@Id", comment.Id);
 
-            int rows = command.ExecuteNonQuery();
+                int rows = command.ExecuteNonQuery();
 
-            Connection.GetTenantConnection().Close();
-
-            return rows > 0;
+                return rows > 0;
+            }
+            finally
+            {
+                Connection.GetTenantConnection().Close();
+            }
         }
     }
 }

@@ -90,25 +90,30 @@ namespace Persistencia.Database
 
             mysqlConnection.Open();
 
-            MySqlCommand command = new MySqlCommand($"SELECT c.id as 'CompanyId', c.company_group_id as 'CompanyGroupId', cg.acronym as 'CompanyGroupAcronym' FROM companies c JOIN company_groups cg ON (c.company_group_id = cg.id) WHERE c.torvavo_api_key = @TorvavoApiKey", mysqlConnection);
-            command.Parameters.AddWithValue("@TorvavoApiKey", TorvavoApiKey);
-            MySqlDataReader reader = command.ExecuteReader();
+            try
+            {
+                MySqlCommand command = new MySqlCommand($"SELECT c.id as 'CompanyId', c.company_group_id as 'CompanyGroupId', cg.acronym as 'CompanyGroupAcronym' FROM companies c JOIN company_groups cg ON (c.company_group_id = cg.id) WHERE c.torvavo_api_key = @TorvavoApiKey", mysqlConnection);
+                command.Parameters.AddWithValue("@TorvavoApiKey", TorvavoApiKey);
+                MySqlDataReader reader = command.ExecuteReader();
 
-            if (!reader.HasRows)
-                throw new Exception("Clau incorrecta");
+                if (!reader.HasRows)
+                    throw new Exception("Clau incorrecta");
 
-            reader.Read();
+                reader.Read();
 
-            Initialize(
-                Properties.Settings.Default.db_host,
-                "cloudsai_root",
-                "YOUR_DB_PASSWORD",
-                "cloudsai_" + reader.GetString(2).ToLower(),
-                reader.GetInt16(0),
-                reader.GetInt16(1)
-            ); 
-
-            mysqlConnection.Close();
+                Initialize(
+                    Properties.Settings.Default.db_host,
+                    "cloudsai_root",
+                    "YOUR_DB_PASSWORD",
+                    "cloudsai_" + reader.GetString(2).ToLower(),
+                    reader.GetInt64(0),
+                    reader.GetInt64(1)
+                );
+            }
+            finally
+            {
+                mysqlConnection.Close();
+            }
         }
 
         public static MySqlConnection GetSystemConnection()

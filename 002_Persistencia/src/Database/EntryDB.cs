@@ -15,19 +15,24 @@ namespace Persistencia.Database
 
             Connection.GetTenantConnection().Open();
 
-            DataTable dataTable = new DataTable();
+            try
+            {
+                DataTable dataTable = new DataTable();
 
-            MySqlCommand command = new MySqlCommand(
-                $"SELECT * FROM entries ORDER BY date DESC", 
-                Connection.GetTenantConnection()
-            );
+                MySqlCommand command = new MySqlCommand(
+                    $"SELECT * FROM entries ORDER BY date DESC", 
+                    Connection.GetTenantConnection()
+                );
 
-            MySqlDataAdapter dataAdapter = new MySqlDataAdapter(command);
-            dataAdapter.Fill(dataTable);
+                MySqlDataAdapter dataAdapter = new MySqlDataAdapter(command);
+                dataAdapter.Fill(dataTable);
 
-            Connection.GetTenantConnection().Close();
-
-            return dataTable;
+                return dataTable;
+            }
+            finally
+            {
+                Connection.GetTenantConnection().Close();
+            }
         }
 
         public static bool Insert(Entry entry)
@@ -39,31 +44,36 @@ namespace Persistencia.Database
 
             Connection.GetTenantConnection().Open();
 
-            MySqlCommand command = new MySqlCommand(
-                $"INSERT INTO entries (company_id, status_id, user_id, shift_id, date, entry_time, departure_time) VALUES (" +
-                $"@CompanyId, " +
-                $"@StatusId, " +
-                $"@UserId, " +
-                $"@ShiftId, " +
-                $"@Date, " +
-                $"@EntryTime, " +
-                $"@DepartureTime)",
-                Connection.GetTenantConnection()
-            );
+            try
+            {
+                MySqlCommand command = new MySqlCommand(
+                    $"INSERT INTO entries (company_id, status_id, user_id, shift_id, date, entry_time, departure_time) VALUES (" +
+                    $"@CompanyId, " +
+                    $"@StatusId, " +
+                    $"@UserId, " +
+                    $"@ShiftId, " +
+                    $"@Date, " +
+                    $"@EntryTime, " +
+                    $"@DepartureTime)",
+                    Connection.GetTenantConnection()
+                );
 
-            command.Parameters.AddWithValue("@CompanyId", Connection.CompanyId);
-            command.Parameters.AddWithValue("@StatusId", entry.DepartureTime == null ? 5 : 4);
-            command.Parameters.AddWithValue("@UserId", entry.User.Id);
-            command.Parameters.AddWithValue("@ShiftId", entry.Shift.Id);
-            command.Parameters.AddWithValue("@Date", entry.Date.ToString("yyyy/MM/dd"));
-            command.Parameters.AddWithValue("@EntryTime", entry.EntryTimeString);
-            command.Parameters.AddWithValue("@DepartureTime", entry.DepartureTimeString);
+                command.Parameters.AddWithValue("@CompanyId", Connection.CompanyId);
+                command.Parameters.AddWithValue("@StatusId", entry.DepartureTime == null ? 5 : 4);
+                command.Parameters.AddWithValue("@UserId", entry.User.Id);
+                command.Parameters.AddWithValue("@ShiftId", entry.Shift.Id);
+                command.Parameters.AddWithValue("@Date", entry.Date.ToString("yyyy/MM/dd"));
+                command.Parameters.AddWithValue("@EntryTime", entry.EntryTimeString);
+                command.Parameters.AddWithValue("@DepartureTime", entry.DepartureTimeString);
 
-            int rows = command.ExecuteNonQuery();
+                int rows = command.ExecuteNonQuery();
 
-            Connection.GetTenantConnection().Close();
-
-            return rows > 0;
+                return rows > 0;
+            }
+            finally
+            {
+                Connection.GetTenantConnection().Close();
+            }
         }
 
         public static bool Update(Entry entry)
@@ -75,23 +85,28 @@ namespace Persistencia.Database
 
             Connection.GetTenantConnection().Open();
 
-            MySqlCommand command = new MySqlCommand(
-                $"UPDATE entries SET date = @Date, entry_time = @EntryTime, departure_time = @DepartureTime, status_id = @StatusId, shift_id = @ShiftId WHERE id = @Id",
-                Connection.GetTenantConnection()
-            );
+            try
+            {
+                MySqlCommand command = new MySqlCommand(
+                    $"UPDATE entries SET date = @Date, entry_time = @EntryTime, departure_time = @DepartureTime, status_id = @StatusId, shift_id = @ShiftId WHERE id = @Id",
+                    Connection.GetTenantConnection()
+                );
 
-            command.Parameters.AddWithValue("@Date", entry.Date.ToString("yyyy/MM/dd"));
-            command.Parameters.AddWithValue("@EntryTime", entry.EntryTime.ToString("HH:mm:ss"));
-            command.Parameters.AddWithValue("@DepartureTime", entry.DepartureTime?.ToString("HH:mm:ss"));
-            command.Parameters.AddWithValue("@StatusId", entry.DepartureTime == null ? 5 : 4);
-            command.Parameters.AddWithValue("@ShiftId", entry.Shift.Id);
-            command.Parameters.AddWithValue("@Id", entry.Id);
+                command.Parameters.AddWithValue("@Date", entry.Date.ToString("yyyy/MM/dd"));
+                command.Parameters.AddWithValue("@EntryTime", entry.EntryTime.ToString("HH:mm:ss"));
+                command.Parameters.AddWithValue("@DepartureTime", entry.DepartureTime?.ToString("HH:mm:ss"));
+                command.Parameters.AddWithValue("@StatusId", entry.DepartureTime == null ? 5 : 4);
+                command.Parameters.AddWithValue("@ShiftId", entry.Shift.Id);
+                command.Parameters.AddWithValue("@Id", entry.Id);
 
-            int rows = command.ExecuteNonQuery();
+                int rows = command.ExecuteNonQuery();
 
-            Connection.GetTenantConnection().Close();
-
-            return rows > 0;
+                return rows > 0;
+            }
+            finally
+            {
+                Connection.GetTenantConnection().Close();
+            }
         }
 
         public static bool Delete(Entry entry)
@@ -103,18 +118,23 @@ namespace Persistencia.Database
 
             Connection.GetTenantConnection().Open();
 
-            MySqlCommand command = new MySqlCommand(
-                $"DELETE FROM entries WHERE id = @Id",
-                Connection.GetTenantConnection()
-            );
+            try
+            {
+                MySqlCommand command = new MySqlCommand(
+                    $"DELETE FROM entries WHERE id = @Id",
+                    Connection.GetTenantConnection()
+                );
 
-            command.Parameters.AddWithValue("@Id", entry.Id);
+                command.Parameters.AddWithValue("@Id", entry.Id);
 
-            int rows = command.ExecuteNonQuery();
+                int rows = command.ExecuteNonQuery();
 
-            Connection.GetTenantConnection().Close();
-
-            return rows > 0;
+                return rows > 0;
+            }
+            finally
+            {
+                Connection.GetTenantConnection().Close();
+            }
         }
     }
 }

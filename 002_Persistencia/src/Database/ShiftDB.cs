@@ -14,16 +14,21 @@ namespace Persistencia.Database
 
             Connection.GetSystemConnection().Open();
 
-            DataTable dataTable = new DataTable();
-            MySqlCommand command = new MySqlCommand($"SELECT * FROM shifts WHERE company_id = @id OR id = 1", Connection.GetSystemConnection());
-            command.Parameters.AddWithValue("@id", Connection.CompanyId);
-            command.Prepare();
-            MySqlDataAdapter dataAdapter = new MySqlDataAdapter(command);
-            dataAdapter.Fill(dataTable);
+            try
+            {
+                DataTable dataTable = new DataTable();
+                MySqlCommand command = new MySqlCommand($"SELECT * FROM shifts WHERE company_id = @id OR id = 1", Connection.GetSystemConnection());
+                command.Parameters.AddWithValue("@id", Connection.CompanyId);
+                command.Prepare();
+                MySqlDataAdapter dataAdapter = new MySqlDataAdapter(command);
+                dataAdapter.Fill(dataTable);
 
-            Connection.GetSystemConnection().Close();
-
-            return dataTable;
+                return dataTable;
+            }
+            finally
+            {
+                Connection.GetSystemConnection().Close();
+            }
         }
     }
 }

@@ -14,16 +14,21 @@ namespace Persistencia.Database
 
             Connection.GetSystemConnection().Open();
 
-            DataTable dataTable = new DataTable();
-            MySqlCommand command = new MySqlCommand($"SELECT * FROM users WHERE company_group_id = @id", Connection.GetSystemConnection());
-            command.Parameters.AddWithValue("@id", Connection.CompanyGroupId);
-            command.Prepare();
-            MySqlDataAdapter dataAdapter = new MySqlDataAdapter(command);
-            dataAdapter.Fill(dataTable);
+            try
+            {
+                DataTable dataTable = new DataTable();
+                MySqlCommand command = new MySqlCommand($"SELECT * FROM users WHERE company_group_id = @id", Connection.GetSystemConnection());
+                command.Parameters.AddWithValue("@id", Connection.CompanyGroupId);
+                command.Prepare();
+                MySqlDataAdapter dataAdapter = new MySqlDataAdapter(command);
+                dataAdapter.Fill(dataTable);
 
-            Connection.GetSystemConnection().Close();
-
-            return dataTable;
+                return dataTable;
+            }
+            finally
+            {
+                Connection.GetSystemConnection().Close();
+            }
         }
 
         public static Models.User Find(long id)
@@ -35,17 +40,22 @@ namespace Persistencia.Database
 
             Connection.GetSystemConnection().Open();
 
-            DataTable dataTable = new DataTable();
+            try
+            {
+                DataTable dataTable = new DataTable();
 
-            MySqlCommand command = new MySqlCommand($"SELECT id, name, username, status_id FROM users WHERE id = @id", Connection.GetSystemConnection());
-            command.Parameters.AddWithValue("@id", id);
+                MySqlCommand command = new MySqlCommand($"SELECT id, name, username, status_id FROM users WHERE id = @id", Connection.GetSystemConnection());
+                command.Parameters.AddWithValue("@id", id);
 
-            MySqlDataAdapter dataAdapter = new MySqlDataAdapter(command);
-            dataAdapter.Fill(dataTable);
+                MySqlDataAdapter dataAdapter = new MySqlDataAdapter(command);
+                dataAdapter.Fill(dataTable);
 
-            Connection.GetSystemConnection().Close();
-
-            return new Models.User((long)dataTable.Rows[0]["id"], dataTable.Rows[0]["name"].ToString(), dataTable.Rows[0]["username"].ToString(), (long)dataTable.Rows[0]["status_id"]);
+                return new Models.User((long)dataTable.Rows[0]["id"], dataTable.Rows[0]["name"].ToString(), dataTable.Rows[0]["username"].ToString(), (long)dataTable.Rows[0]["status_id"]);
+            }
+            finally
+            {
+                Connection.GetSystemConnection().Close();
+            }
         }
     }
 }

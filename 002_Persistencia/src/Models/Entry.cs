@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Persistencia.Models
 {
-    public class Entry
+    public class Entry : INotifyPropertyChanged
     {
         private long id;
         private long userId;
@@ -157,7 +157,10 @@ namespace Persistencia.Models
                 DateTime entryTime = DateTime.Parse(entry["entry_time"].ToString());
                 DateTime? departureTime = entry["departure_time"].ToString() == String.Empty ? null : (DateTime?)DateTime.Parse(entry["departure_time"].ToString());
 
-                cEntries.Add(new Entry(id, userId, shiftId, departureReason, date, entryTime, departureTime));
+                Entry e = new Entry(id, userId, shiftId, departureReason, date, entryTime, departureTime);
+
+                if (e.User.Status == 1)
+                    cEntries.Add(e);
             }
 
             return cEntries;
@@ -170,7 +173,13 @@ namespace Persistencia.Models
 
         public bool Insert()
         {
-            return Database.EntryDB.Insert(this);
+            bool inserted = Database.EntryDB.Insert(this);
+
+            // Regenerar la colección de registros
+            cEntries = null;
+            dtEntries = null;
+
+            return inserted;
         }
 
         public bool Update()
