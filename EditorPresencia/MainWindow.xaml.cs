@@ -64,8 +64,8 @@ namespace EditorPresencia
             CollectionViewSource viewSource = new CollectionViewSource { Source = entries };
             ICollectionView viewDgEntries = viewSource.View;
 
-            CollectionViewSource viewSource2 = new CollectionViewSource { Source = comments };
-            ICollectionView viewCgComments = viewSource2.View;
+            CollectionViewSource viewSourceComments = new CollectionViewSource { Source = comments };
+            ICollectionView viewDgComments = viewSourceComments.View;
 
             // The "Tots" item is appended last, and the SelectedIndex lines below pick Count - 1
             // to start with no filter. The Today dates only fill the constructor.
@@ -73,7 +73,7 @@ namespace EditorPresencia
             UsersItemSource.Add(new User(0, "Tots", "", 1));
 
             dgEntries.ItemsSource = viewDgEntries;
-            dgComments.ItemsSource = viewCgComments;
+            dgComments.ItemsSource = viewDgComments;
             cbUsers.ItemsSource = UsersItemSource;
             cbUsersComments.ItemsSource = UsersItemSource;
             cbUsersCommentForm.ItemsSource = UsersItemSource;

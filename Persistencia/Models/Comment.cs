@@ -15,7 +15,7 @@ namespace Persistencia.Models
         private User user;
 
         static DataTable dtComments;
-        static ObservableCollection<Comment> cComment;
+        static ObservableCollection<Comment> cComments;
 
         public Comment(long id, long userId, DateTime date, float hours, string text)
         {
@@ -61,9 +61,9 @@ namespace Persistencia.Models
 
         public static ObservableCollection<Comment> GetCollection()
         {
-            if (cComment == null)
+            if (cComments == null)
             {
-                cComment = new ObservableCollection<Comment>();
+                cComments = new ObservableCollection<Comment>();
 
                 DataTable comments = GetDataTable();
                 foreach (DataRow comment in comments.Rows)
@@ -74,11 +74,11 @@ namespace Persistencia.Models
                     float hours = float.Parse(comment["hours"].ToString());
                     string text = comment["text"].ToString();
 
-                    cComment.Add(new Comment(id, userId, date, hours, text));
+                    cComments.Add(new Comment(id, userId, date, hours, text));
                 }
             }
 
-            return cComment;
+            return cComments;
         }
 
         public static Comment Find(long id)
@@ -91,7 +91,7 @@ namespace Persistencia.Models
             bool inserted = Database.CommentDB.Insert(this);
 
             // Regenerar la colección de comentaris
-            cComment = null;
+            cComments = null;
             dtComments = null;
 
             return inserted;
@@ -107,7 +107,7 @@ namespace Persistencia.Models
             bool deleted = Database.CommentDB.Delete(this);
 
             // Regenerar la colección de comentaris
-            cComment = null;
+            cComments = null;
             dtComments = null;
 
             return deleted;

@@ -44,13 +44,13 @@ namespace Persistencia.Models
             {
                 cShifts = new ObservableCollection<Shift>();
 
-                DataTable users = GetDataTable();
-                foreach (DataRow user in users.Rows)
+                DataTable shifts = GetDataTable();
+                foreach (DataRow shift in shifts.Rows)
                 {
-                    long id = Convert.ToInt64(user["id"]);
-                    string name = user["name"].ToString();
-                    DateTime entryTime = DateTime.Parse(user["entry_time"].ToString());
-                    DateTime departureTime = DateTime.Parse(user["departure_time"].ToString());
+                    long id = Convert.ToInt64(shift["id"]);
+                    string name = shift["name"].ToString();
+                    DateTime entryTime = DateTime.Parse(shift["entry_time"].ToString());
+                    DateTime departureTime = DateTime.Parse(shift["departure_time"].ToString());
 
                     cShifts.Add(new Shift(id, name, entryTime, departureTime));
                 }
