@@ -193,7 +193,7 @@ namespace EditorPresencia
                 // Only rows that pass the current filter are changed; hidden entries keep their
                 // IsSelected. First() throws if the grid shows an entry whose Id is not in
                 // entries.
-                entries.Where(en => en.Id == i.Id).Select(en => en).First().IsSelected = cbCheckAll.IsChecked == true;
+                entries.Where(en => en.Id == i.Id).First().IsSelected = cbCheckAll.IsChecked == true;
             }
             Redraw();
         }
@@ -292,8 +292,7 @@ namespace EditorPresencia
             }
 
             var response = MessageBox.Show("Estas segur/a?", "Esborrar entrada", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
-            // Comparing the result's name matches MessageBoxResult.Yes.
-            if (response.ToString() == "Yes")
+            if (response == MessageBoxResult.Yes)
             {
                 _selEntry.Delete();
                 // This reloads with GetCollection, unlike ForceRedraw's RefreshCollection.
@@ -370,7 +369,7 @@ namespace EditorPresencia
             }
 
             var response = MessageBox.Show("Estas segur/a?", "Esborrar observació", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
-            if (response.ToString() == "Yes")
+            if (response == MessageBoxResult.Yes)
             {
                 _selComment.Delete();
                 comments = Comment.GetCollection();
@@ -395,7 +394,7 @@ namespace EditorPresencia
 
             _selComment.UserId = ((User)cbUsersCommentForm.SelectedItem).Id;
             // UserId and User are set together so the stored key and the shown name agree.
-            _selComment.User = ((User)cbUsersCommentForm.SelectedItem);
+            _selComment.User = (User)cbUsersCommentForm.SelectedItem;
             _selComment.Date = dpDateCommentForm.SelectedDate.Value;
             // float.TryParse follows the current culture, so whether "," or "." counts as the decimal
             // mark depends on the machine.

@@ -59,7 +59,7 @@ namespace Persistencia.Models
         public Shift Shift {
             get {
                 if (shift == null)
-                    shift = Persistencia.Models.Shift.Find(shiftId);
+                    shift = Shift.Find(shiftId);
 
                 return shift;
             }
